@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+
+namespace Ralvero.Common.Asset
+{
+    /// <summary>
+    /// Holds named sounds loaded from content and remembers one queued sound that the parameterless
+    /// Play overloads use.
+    /// </summary>
+    public class SoundBank : CommonObject, IDeepCloneable
+    {
+        private Sound queuedSound;
+        public List<string> Paths { get; set; }
+        public List<Sound> Sounds { get; protected internal set; }
+
+        public SoundBank()
+        {
+            Sounds = new List<Sound>();
+        }
+
+        private Sound GetRandomSound()
+        {
+            // Throws when Sounds is empty, because Next(0) returns 0 and index 0 is out of range.
+            return Sounds[SessionContext.RandomObject.Next(Sounds.Count)];
+        }
+
+        public bool QueSound(string name)
+        {
+            if (!String.IsNullOrEmpty(name))
+            {
+                // DefaultIfEmpty(null) lets an empty list yield null instead of throwing, so a
+                // miss leaves the queued sound unchanged and returns false.
+                var sound = Sounds.DefaultIfEmpty(null).FirstOrDefault(x => x != null && x.Name == name);
+
+                if (sound != null)
+                {
+                    queuedSound = sound;
+                    return true;
+                }
+            }
+
+            return false;
+        }
+
+        public bool QueRandomSound()
+        {
+            if (Sounds != null)
+            {
+                // Only a null list is rejected here; an empty list still reaches GetRandomSound
+                // and throws.
+                queuedSound = GetRandomSound();
+                return true;
+            }
+
+            return false;
+        }
+      
+        public void Play()
+        {
+            if (queuedSound != null)
+            {
+                queuedSound.Play();
+            }
+        }
+
+        public void Play(Vector2 position, UpdateContext context)
+        {
+            if (queuedSound != null)
+            {
+                queuedSound.Play(position, context);
+            }
+        }
+
+        public void Play(string name)
+        {
+            var sound = Sounds.DefaultIfEmpty(null).FirstOrDefault(x => x != null && x.Name == name);
+
+            if (sound != null)
+            {
+                sound.Play();
+            }
+        }
+
+        public void PlayRandom()
+        {
+            var sound = GetRandomSound();
+
+            if (sound != null)
+            {
+                sound.Play();
+            }
+        }
+
+        /// <summary>
+        /// The copy shares the queued Sound instance with this bank, while every entry in Sounds is
+        /// a fresh clone, so the copy's queued sound is not one of its own entries. Paths is not
+        /// copied.
+        /// </summary>
+        public virtual object Clone()
+        {
+            var busket = new SoundBank();
+
+            busket.Name = this.Name;
+            busket.queuedSound = this.queuedSound;
+            busket.Sounds = new List<Sound>();
+
+            foreach (var sound in Sounds)
+            {
+                busket.Sounds.Add(sound.Clone() as Sound);
+            }
+            return busket;
+        }
+
+    }
+
+    public class SoundBankReader : ContentTypeReader<SoundBank>
+    {
+
+        protected override SoundBank Read(ContentReader input, SoundBank existingInstance)
+        {
+            var busket = existingInstance;
+
+            if (busket == null)
+            {
+                busket = new SoundBank();
+            }
+            busket.Name = input.ReadString();
+            busket.Paths = input.ReadRawObject<List<string>>();
+
+            foreach (var path in busket.Paths)
+            {
+                // Each path is cloned after loading because ContentManager caches loads, so banks
+                // that share a path would otherwise share one Sound.
+                var sound = (input.ContentManager.Load<Sound>(path)).Clone() as Sound;
+                busket.Sounds.Add(sound);
+            }
+
+            return busket;
+        }
+
+    }
+}

@@ -1,0 +1,11 @@
+namespace Ralvero.Common
+{
+	/// <summary>
+	/// Drawn through a DrawContext. Visible reports whether it should be drawn.
+	/// </summary>
+	public interface IContextDrawable
+	{
+		bool Visible { get; }
+		void Draw(DrawContext context);
+	}
+}
