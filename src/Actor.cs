@@ -184,7 +184,7 @@ namespace Ralvero.Common
                                 return false;
                             }
                         }
-                    case CollisionAccuracy.Pixel:
+                    case CollisionAccuracy.Accurate:
                     default:
                         {
                             // Only pixels with alpha at or above 254 count, so partly transparent

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Ralvero.Common.Particle;
 using Microsoft.Xna.Framework;
 
 namespace Ralvero.Common

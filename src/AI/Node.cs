@@ -1,19 +1,6 @@
 namespace Ralvero.Common.AI
 {
     /// <summary>
-    /// Interface describing a node in a behavior tree
-    /// </summary>
-    public interface INode
-    {
-        NodeState Status { get; }
-        void Execute(UpdateContext context);
-        /// <summary>
-        /// Implementations set Status back to Ready so the node can run again.
-        /// </summary>
-        void Reset();
-    }
-
-    /// <summary>
     /// An object that represents a node in a behavior tree
     /// </summary>
     public abstract class LeafNode : INode

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
@@ -146,6 +147,8 @@ namespace Ralvero.Common.Screen
 			{
 				screenNames.Add(screen.GetType().Name);
 			}
+
+			Trace.WriteLine(string.Join(", ", screenNames));
 		}
 
 		/// <summary>
@@ -161,6 +164,7 @@ namespace Ralvero.Common.Screen
 					continue;
 				}
 
+				sessionContext.DrawContext.TransitionAlpha = 1f - screen.TransitionPosition;
 				screen.Draw(sessionContext.DrawContext);
 			}
 		}
@@ -328,7 +332,7 @@ namespace Ralvero.Common.Screen
 							}
 						}
 
-						for (int i = 0; i < screens.Count - 2; i++)
+						for (int i = 0; i < screens.Count; i++)
 						{
 							string filename = Path.Combine("ScreenManager", $"Screen{i}.dat");
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Microsoft.Xna.Framework;
 
 namespace Ralvero.Common.UI {
@@ -35,6 +36,13 @@ namespace Ralvero.Common.UI {
         /// </summary>
         public ListRow() {
             this.Controls = new List<ListColumn>();
+        }
+
+        /// <summary>
+        /// Get the bounds of this ListRow: its position, as wide as its columns.
+        /// </summary>
+        internal override Rectangle Bounds {
+            get { return new Rectangle((int)Position.X, (int)Position.Y, Controls.Sum(c => c.Width), 0); }
         }
 
         public override void Draw(DrawContext context) {

@@ -1,0 +1,2 @@
+using var game = new Example.ExampleGame();
+game.Run();
