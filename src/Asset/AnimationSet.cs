@@ -62,7 +62,7 @@ namespace Ralvero.Common.Asset
 		/// The rotation of the drawn animation frame.
 		/// </summary>
 		[ContentSerializerIgnore]
-		public float Rotation { get { return spriteDrawQueue.DefaultIfEmpty(defaultAnimation).FirstOrDefault().CurrentSpriteFrame.Rotation; } set { Animation defaultsprite = spriteDrawQueue.DefaultIfEmpty(DefaultAnimation).FirstOrDefault(); if (defaultsprite != null) { defaultsprite.CurrentSpriteFrame.Rotation = value; } } }
+		public float Rotation { get { return spriteDrawQueue.DefaultIfEmpty(DefaultAnimation).FirstOrDefault().CurrentSpriteFrame.Rotation; } set { Animation defaultsprite = spriteDrawQueue.DefaultIfEmpty(DefaultAnimation).FirstOrDefault(); if (defaultsprite != null) { defaultsprite.CurrentSpriteFrame.Rotation = value; } } }
 
 		/// <summary>
 		/// The bool determination of the drawn animation frame being active.

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 
@@ -29,9 +30,9 @@ namespace Ralvero.Common.Asset
 			item.Name = input.ReadString();
 			item.Path = input.ReadString();
 			// An empty name means there is no linked asset, and nothing is loaded; otherwise the
-			// asset is loaded from "Path\Name".
+			// asset is loaded from Path and Name joined with the platform's separator.
 			if (!String.IsNullOrEmpty(item.Name))
-				item.AssetContainer = input.ContentManager.Load<T>(item.Path + "\\" + item.Name);
+				item.AssetContainer = input.ContentManager.Load<T>(Path.Combine(item.Path, item.Name));
 
 			return item;
 		}

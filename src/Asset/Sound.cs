@@ -115,9 +115,8 @@ namespace Ralvero.Common.Asset
 					Single cameraDistance = context.Camera.Limits.Value.Width <= context.Camera.Limits.Value.Height ? context.Camera.Limits.Value.Height / 2 : context.Camera.Limits.Value.Width / 2;
 					Vector2 distanceVector = context.Camera.Position - position;
 					// The formula is (D² − c² − d²) / D². For example, D=1000, c=400 and d=300
-					// give (1e6 − 160000 − 90000) / 1e6 = 0.75; far enough away, the result goes
-					// negative.
-					result = ((Distance * Distance) - (cameraDistance * cameraDistance) - (distanceVector.LengthSquared())) / (Distance * Distance);
+					// give (1e6 − 160000 − 90000) / 1e6 = 0.75; far enough away, it stays at 0.
+					result = Math.Max(0F, ((Distance * Distance) - (cameraDistance * cameraDistance) - (distanceVector.LengthSquared())) / (Distance * Distance));
 				}
 				else if (Distance == 0)
 				{

@@ -38,7 +38,7 @@ namespace Ralvero.Common.Asset
       item.Distance = input.ReadInt32();
       // With an empty path no clip is loaded, so every Play call does nothing.
       if (!String.IsNullOrEmpty(item.Path))
-        item.SoundClip = input.ContentManager.Load<SoundEffect>(item.Path + "\\" + item.Name);
+        item.SoundClip = input.ContentManager.Load<SoundEffect>(Path.Combine(item.Path, item.Name));
 
       return item;
     }

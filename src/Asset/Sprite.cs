@@ -39,7 +39,7 @@ namespace Ralvero.Common.Asset
     /// <summary>
     /// The new backing field for the TextureSourceRect property.
     /// </summary>
-    protected Rectangle textureSourceRectangle;
+    protected Rectangle? textureSourceRectangle;
 
     /// <summary>
     /// The new backing field for the TextureOrigin property.
@@ -151,11 +151,11 @@ namespace Ralvero.Common.Asset
     /// </summary>
     public Rectangle? TextureSourceRect
     {
-      get { return new Rectangle?(textureSourceRectangle); }
+      get { return textureSourceRectangle; }
       set
       {
-        // Null is ignored, so once a source rectangle is set it cannot be cleared, and the getter
-        // never returns null.
+        // Null is ignored, so once a source rectangle is set it cannot be cleared; until then the
+        // getter returns null.
         if (value.HasValue)
         {
           textureSourceRectangle = new Rectangle(value.Value.X, value.Value.Y, value.Value.Width, value.Value.Height);
@@ -172,16 +172,16 @@ namespace Ralvero.Common.Asset
       {
         // The getter also rebuilds the origin matrix and marks the transform as dirty, so even a
         // read forces a recalculation.
-        originMatrix = Matrix.CreateTranslation(origin.X - 1, origin.Y * -1, 0);
+        originMatrix = Matrix.CreateTranslation(-origin.X, -origin.Y, 0);
         dirtyMatrix = true;
         return origin;
       }
       set
       {
         origin = value;
-        // The origin matrix uses X − 1 and −Y. For example, origin (10, 4) gives a translation of
-        // (9, −4, 0).
-        originMatrix = Matrix.CreateTranslation(origin.X - 1, origin.Y * -1, 0);
+        // The origin matrix moves the origin to (0, 0). For example, origin (10, 4) gives a
+        // translation of (−10, −4, 0).
+        originMatrix = Matrix.CreateTranslation(-origin.X, -origin.Y, 0);
         dirtyMatrix = true;
       }
     }
@@ -269,10 +269,10 @@ namespace Ralvero.Common.Asset
     {
       get
       {
-        // Because TextureSourceRect never returns null, this always builds the rectangle from the
-        // position minus the origin, using the size of the source rectangle.
+        // The rectangle starts at the position minus the origin, with the size of the source
+        // rectangle, or of the whole texture when there is none.
         if (TextureSourceRect == null)
-          return Texture.Bounds;
+          return new Rectangle((int)Position.X - (int)origin.X, (int)Position.Y - (int)origin.Y, Texture.Width, Texture.Height);
         else
           return new Rectangle((int)Position.X - (int)origin.X, (int)Position.Y - (int)origin.Y, TextureSourceRect.Value.Width, TextureSourceRect.Value.Height);
       }

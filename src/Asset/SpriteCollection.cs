@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Microsoft.Xna.Framework.Content;
 
 namespace Ralvero.Common.Asset
 {
@@ -13,6 +14,7 @@ namespace Ralvero.Common.Asset
     /// <summary>
     /// This holds all the sprites that are wrapped by this class.
     /// </summary>
+    [ContentSerializer]
     private List<Asset<Sprite>> sprites { get; set; }
 
     /// <summary>
