@@ -147,9 +147,9 @@ namespace Ralvero.Common
             if (context.Camera != null)
             {
                 minimumClampPosition = new Vector2(context.Camera.Bounds.Left - this.Sprites.AssetContainer.Bounds.Width, context.Camera.Bounds.Top - this.Sprites.AssetContainer.Bounds.Height);
-                // With a camera, the maximum comes from the camera width and height rather than
-                // its Right and Bottom edges.
-                maximumClampPosition = new Vector2(context.Camera.Bounds.Width - this.Sprites.AssetContainer.Bounds.Width, context.Camera.Bounds.Height - this.Sprites.AssetContainer.Bounds.Height);
+                // With a camera, the maximum comes from its Right and Bottom edges, so the actor
+                // stays in view wherever the camera has moved.
+                maximumClampPosition = new Vector2(context.Camera.Bounds.Right - this.Sprites.AssetContainer.Bounds.Width, context.Camera.Bounds.Bottom - this.Sprites.AssetContainer.Bounds.Height);
             }
             else
             {

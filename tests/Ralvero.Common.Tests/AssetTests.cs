@@ -112,24 +112,7 @@ namespace Ralvero.Common.Tests
 
 		AnimationSet LoadSet(string asset, params string[] animations)
 		{
-			Xnb.Sprite("Sprites/left", "Textures/halves", new Rectangle(0, 0, 4, 8));
-			Xnb.Sprite("Sprites/right", "Textures/halves", new Rectangle(4, 0, 4, 8));
-			string list = "Microsoft.Xna.Framework.Content.ListReader`1[[" + Xnb.Name<Animation>() + "]]";
-			Xnb.Write(asset, new[] { "Microsoft.Xna.Framework.Content.ReflectiveReader`1[[" + Xnb.Name<AnimationSet>() + "]]", list, Xnb.Name<AnimationReader>(), Xnb.StringList, Xnb.String }, w =>
-			{
-				w.Write7BitEncodedInt(2);
-				w.Write(animations.Length);
-				foreach (string name in animations)
-				{
-					w.Write7BitEncodedInt(3);
-					w.Write(name);
-					w.Write(1);
-					w.Write7BitEncodedInt(5);
-					w.Write(name == "Default" ? "Sprites/left" : "Sprites/right");
-					w.Write(name == "Default");
-					w.Write(0);
-				}
-			});
+			Xnb.AnimationSet(asset, animations);
 			return Load<AnimationSet>(asset);
 		}
 

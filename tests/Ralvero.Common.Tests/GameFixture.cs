@@ -52,11 +52,11 @@ namespace Ralvero.Common.Tests
 		/// <summary>
 		/// Draws through the session's SpriteBatch into a render target and returns its pixels.
 		/// </summary>
-		public Color[] Render(Action<DrawContext> draw, int width = 64, int height = 64, bool batch = true)
+		public Color[] Render(Action<DrawContext> draw, bool batch = true, Color? background = null, int width = 64, int height = 64)
 		{
 			using var target = new RenderTarget2D(Game.GraphicsDevice, width, height);
 			Game.GraphicsDevice.SetRenderTarget(target);
-			Game.GraphicsDevice.Clear(batch ? Color.Black : Color.White);
+			Game.GraphicsDevice.Clear(background ?? Color.Black);
 			Draw.TransitionAlpha = 1f;
 			if (batch) Session.SpriteBatch.Begin();
 			draw(Draw);

@@ -150,7 +150,7 @@ namespace Ralvero.Common.Tests
 		public void FadeBackBufferToBlackDarkensTheFrame()
 		{
 			var manager = game.NewScreenManager();
-			var pixels = game.Render(d => manager.FadeBackBufferToBlack(0.5f), batch: false);
+			var pixels = game.Render(d => manager.FadeBackBufferToBlack(0.5f), batch: false, background: Color.White);
 			Assert.All(pixels, p => Assert.InRange(p.R, 126, 129));
 		}
 

@@ -112,6 +112,33 @@ namespace Ralvero.Common.Tests
 			Named(asset, Name<Asset.AnimationReader>(), Path.GetFileName(asset), frames, w => { w.Write(loop); w.Write(timesToDrawFrames); });
 
 		/// <summary>
+		/// A set of one-frame animations read by the reflective reader: "Default" loops the red
+		/// left half of Textures/halves, every other plays the blue right half once.
+		/// </summary>
+		public static void AnimationSet(string asset, params string[] animations)
+		{
+			Texture("Textures/halves", 8, 8, (x, y) => x < 4 ? Color.Red : Color.Blue);
+			Sprite("Sprites/left", "Textures/halves", new Rectangle(0, 0, 4, 8));
+			Sprite("Sprites/right", "Textures/halves", new Rectangle(4, 0, 4, 8));
+			string list = Content + "ListReader`1[[" + Name<Asset.Animation>() + "]]";
+			Write(asset, new[] { Content + "ReflectiveReader`1[[" + Name<Asset.AnimationSet>() + "]]", list, Name<Asset.AnimationReader>(), StringList, String }, w =>
+			{
+				w.Write7BitEncodedInt(2);
+				w.Write(animations.Length);
+				foreach (string name in animations)
+				{
+					w.Write7BitEncodedInt(3);
+					w.Write(name);
+					w.Write(1);
+					w.Write7BitEncodedInt(5);
+					w.Write(name == "Default" ? "Sprites/left" : "Sprites/right");
+					w.Write(name == "Default");
+					w.Write(0);
+				}
+			});
+		}
+
+		/// <summary>
 		/// A Sound and the SoundEffect it plays, at Audio/{name}: 0.1 s of 16 bit mono PCM.
 		/// </summary>
 		public static void Sound(string asset, string name, float volume = 1f, int distance = -1)
