@@ -89,10 +89,18 @@ namespace Ralvero.Common.UI {
         public override Vector2 Position {
             get { return Sprite.Position; }
             set {
-                // The background follows the main sprite, keeping the two aligned. Pressed and
-                // hover sprites are not moved here.
+                // The background, pressed and hover sprites follow the main sprite, keeping them
+                // aligned.
                 if (this.BackgroundSprite != null) {
                     this.BackgroundSprite.Position = value;
+                }
+
+                if (this.PressedSprite != null) {
+                    this.PressedSprite.Position = value;
+                }
+
+                if (this.HoverSprite != null) {
+                    this.HoverSprite.Position = value;
                 }
 
                 Sprite.Position = value;
@@ -131,8 +139,7 @@ namespace Ralvero.Common.UI {
         public Button(Sprite sprite, Sprite backgroundSprite = null, Sprite pressedSprite = null, Sprite hoverSprite = null)
             : this(sprite) {
 
-            // Pressed and hover sprites are stored, but Draw shown here uses only the background
-            // and main sprites.
+            // Draw shows the pressed sprite while pressed and the hover sprite while hovered.
             this.PressedSprite = pressedSprite;
             this.HoverSprite = hoverSprite;
             this.BackgroundSprite = backgroundSprite;
@@ -154,13 +161,24 @@ namespace Ralvero.Common.UI {
             this.Font = font;
         }
 
+        /// <summary>
+        /// Plays the clicked sound, if any, when the button is clicked.
+        /// </summary>
+        protected internal override void WasClicked(Point position) {
+            base.WasClicked(position);
+
+            if (this.Visible && this.ClickedSound != null) this.ClickedSound.Play();
+        }
+
         public override void Draw(DrawContext context) {
             if (this.Visible) {
                 // Drawing order is background, then main sprite, then text, so each draws on top
-                // of the one before.
+                // of the one before. The main sprite gives way to the pressed or hover sprite.
                 if (this.BackgroundSprite != null) this.BackgroundSprite.Draw(context);
-                
-                this.Sprite.Draw(context);
+
+                if (this.isPressed && this.PressedSprite != null) this.PressedSprite.Draw(context);
+                else if (this.isHoveredOver && this.HoverSprite != null) this.HoverSprite.Draw(context);
+                else this.Sprite.Draw(context);
 
                 if (!String.IsNullOrEmpty(this.Text) && this.Font != null) {
                     Vector2 textSize = this.Font.MeasureString(Text);

@@ -146,7 +146,16 @@ namespace Ralvero.Common.UI
         {
             get 
             {
-                return new Rectangle((int)Position.X, (int)Position.Y, Width, Height);
+                // The scroll buttons sit outside the rows, so the hit test takes them in when they
+                // are shown.
+                Rectangle bounds = new Rectangle((int)Position.X, (int)Position.Y, Width, Height);
+
+                if (ShowScrollButtons && ButtonScrollUp != null && ButtonScrollDown != null)
+                {
+                    bounds = Rectangle.Union(bounds, Rectangle.Union(ButtonScrollUp.Bounds, ButtonScrollDown.Bounds));
+                }
+
+                return bounds;
             }
         }
 
@@ -284,11 +293,8 @@ namespace Ralvero.Common.UI
 
                         case HoritontalAlignment.Center:
                             {
-                                // The Center formulas for the header add half the control size and
-                                // subtract the inset, while the body formulas subtract half the
-                                // size and add the inset, so headers and body rows of the same
-                                // column do not centre alike.
-                                yOffset = verticalSpacing / 2 + Rows[0][i].Bounds.Height / 2 - controlY;
+                                // The header centres as the body rows of the same column do.
+                                yOffset = verticalSpacing / 2 - Rows[0][i].Bounds.Height / 2 + controlY;
                             }
                             break;
 
@@ -309,7 +315,7 @@ namespace Ralvero.Common.UI
 
                         case VerticalAlignment.Center:
                             {
-                                xOffset = Columns[i].Width / 2 + Rows[0][i].Bounds.Width / 2 - controlX;
+                                xOffset = Columns[i].Width / 2 - Rows[0][i].Bounds.Width / 2 + controlX;
                             }
                             break;
 
@@ -335,14 +341,14 @@ namespace Ralvero.Common.UI
             {
                 for (int i = 0; i < Columns.Count; i ++)
                 {
-                    // Rows outside the scroll window are hidden so that the hover and click tests
-                    // below skip them.
-                    if (j < scrollIndex)
+                    // Rows outside the scroll window, the rows that Draw draws, are hidden so that
+                    // the hover and click tests below skip them.
+                    if (j < scrollIndex + iterStart)
                     {
                         Rows[j][i].Visible = false;
                         continue;
                     }
-                    else if (j > (scrollIndex + RowsToDraw))
+                    else if (j >= (scrollIndex + RowsToDraw))
                     {
                         Rows[j][i].Visible = false;
                         continue;
@@ -397,8 +403,7 @@ namespace Ralvero.Common.UI
                             break;
                     }
 
-                    // Only rows inside the window advance index, so rows above the window take the
-                    // slot of the first visible row.
+                    // Only rows inside the window advance index.
                     Rows[j][i].Position = new Vector2(Position.X + columnOffset + xOffset, Position.Y + (verticalSpacing * index) + yOffset);
                     columnOffset += Columns[i].Width;
                     xOffset = 0;
