@@ -11,12 +11,14 @@ namespace Ralvero.Common.AI
         {
             foreach (var item in this.ChildNodes)
             {
-                // While this sequence is running, only the child that is still running executes;
-                // finished children are skipped rather than run again.
+                // While this sequence is running, the children before the one still running are
+                // skipped rather than run again; from that child on, every child runs.
                 if (this.Status == NodeState.Running && item.Status != NodeState.Running)
                 {
                     continue;
                 }
+
+                this.Status = NodeState.Ready;
 
                 item.Execute(context);
 
