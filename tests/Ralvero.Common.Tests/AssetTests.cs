@@ -41,6 +41,9 @@ namespace Ralvero.Common.Tests
 			Assert.Equal(new[] { 4, 8 }, new[] { sprite.ImageArray.GetLength(0), sprite.ImageArray.GetLength(1) });
 			Assert.All(sprite.ImageArray.Cast<Color>(), c => Assert.Equal(Color.Blue, c));
 
+			sprite.Scale = 2;
+			Assert.Equal(Color.Blue, game.Render(sprite.Draw)[25 * 64 + 17]);
+
 			var clone = (Sprite)sprite.Clone();
 			clone.Position = new Vector2(30, 30);
 			Assert.Equal(new Vector2(10, 10), sprite.Position);

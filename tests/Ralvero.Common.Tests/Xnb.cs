@@ -139,7 +139,7 @@ namespace Ralvero.Common.Tests
 		}
 
 		/// <summary>
-		/// A Sound and the SoundEffect it plays, at Audio/{name}: 0.1 s of 16 bit mono PCM.
+		/// A Sound and the SoundEffect it plays, at Audio/{name}: 1 s of 16 bit mono PCM.
 		/// </summary>
 		public static void Sound(string asset, string name, float volume = 1f, int distance = -1)
 		{
@@ -159,11 +159,11 @@ namespace Ralvero.Common.Tests
 				w.Write(22050);
 				w.Write(44100);
 				foreach (short v in new short[] { 2, 16, 0 }) w.Write(v);
-				w.Write(4410);
-				w.Write(Enumerable.Range(0, 4410).Select(i => (byte)(i % 64)).ToArray());
+				w.Write(44100);
+				w.Write(Enumerable.Range(0, 44100).Select(i => (byte)(i % 64)).ToArray());
 				w.Write(0);
-				w.Write(2205);
-				w.Write(100);
+				w.Write(22050);
+				w.Write(1000);
 			});
 		}
 	}
