@@ -5,7 +5,6 @@ using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Ralvero.Common.Screen;
 using Xunit;
