@@ -271,10 +271,8 @@ namespace Ralvero.Common.Asset
       {
         // The rectangle starts at the position minus the origin, with the size of the source
         // rectangle, or of the whole texture when there is none.
-        if (TextureSourceRect == null)
-          return new Rectangle((int)Position.X - (int)origin.X, (int)Position.Y - (int)origin.Y, Texture.Width, Texture.Height);
-        else
-          return new Rectangle((int)Position.X - (int)origin.X, (int)Position.Y - (int)origin.Y, TextureSourceRect.Value.Width, TextureSourceRect.Value.Height);
+        Rectangle source = TextureSourceRect ?? Texture.Bounds;
+        return new Rectangle((int)Position.X - (int)origin.X, (int)Position.Y - (int)origin.Y, source.Width, source.Height);
       }
     }
 
