@@ -300,7 +300,7 @@ namespace Ralvero.Common.UI
 
                         case HoritontalAlignment.Bottom:
                             {
-                                yOffset = verticalSpacing - controlY - Rows[0][i].Bounds.Height;
+                                yOffset = verticalSpacing - Rows[0][i].Bounds.Height + controlY;
                             }
                             break;
                     }
@@ -321,7 +321,7 @@ namespace Ralvero.Common.UI
 
                         case VerticalAlignment.Right:
                             {
-                                xOffset = Columns[i].Width - controlX - Rows[0][i].Bounds.Width;
+                                xOffset = Columns[i].Width - Rows[0][i].Bounds.Width + controlX;
                             }
                             break;
                     }
@@ -377,7 +377,7 @@ namespace Ralvero.Common.UI
 
                         case HoritontalAlignment.Bottom:
                             {
-                                yOffset = verticalSpacing - controlY - Rows[j][i].Bounds.Height;
+                                yOffset = verticalSpacing - Rows[j][i].Bounds.Height + controlY;
                             }
                             break;
                     }
@@ -398,7 +398,7 @@ namespace Ralvero.Common.UI
 
                         case VerticalAlignment.Right:
                             {
-                                xOffset = Columns[i].Width - controlX - Rows[j][i].Bounds.Width;
+                                xOffset = Columns[i].Width - Rows[j][i].Bounds.Width + controlX;
                             }
                             break;
                     }

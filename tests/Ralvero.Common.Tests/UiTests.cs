@@ -139,16 +139,22 @@ namespace Ralvero.Common.Tests
 			list.AddColumn(40, HoritontalAlignment.Bottom, VerticalAlignment.Right);
 			var font = game.Font();
 			Label Cell() => new Label { Font = font, Text = "ab" };
-			var header = new[] { Cell(), Cell(), Cell() };
-			var row = new[] { Cell(), Cell(), Cell() };
+			Button Corner()
+			{
+				var sprite = Sprite();
+				sprite.TextureOrigin = new Vector2(5, 5);
+				return new Button(sprite);
+			}
+			var header = new VisibleControl[] { Cell(), Cell(), Corner() };
+			var row = new VisibleControl[] { Cell(), Cell(), Corner() };
 			list.AddRow(header);
 			list.AddRow(row);
 
 			list.Update(game.Update);
 			list.Update(game.Update);
 
-			Assert.Equal(new[] { new Vector2(100, 50), new Vector2(152, 52), new Vector2(204, 54) }, Array.ConvertAll(header, c => c.Position));
-			Assert.Equal(new[] { new Vector2(100, 70), new Vector2(152, 72), new Vector2(204, 74) }, Array.ConvertAll(row, c => c.Position));
+			Assert.Equal(new[] { new Vector2(100, 50), new Vector2(152, 52), new Vector2(215, 65) }, Array.ConvertAll(header, c => c.Position));
+			Assert.Equal(new[] { new Vector2(100, 70), new Vector2(152, 72), new Vector2(215, 85) }, Array.ConvertAll(row, c => c.Position));
 		}
 
 		[Fact]
