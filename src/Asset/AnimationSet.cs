@@ -34,7 +34,7 @@ namespace Ralvero.Common.Asset
 					// Uses the pool entry named "Default", or null when there is none; the result
 					// is cached, so a pool filled after the first lookup is only searched again
 					// while the cached value is still null.
-					defaultAnimation = AnimatedSpritePool.DefaultIfEmpty().FirstOrDefault(s => s.Name == "Default");
+					defaultAnimation = AnimatedSpritePool.FirstOrDefault(s => s.Name == "Default");
 				}
 
 				return defaultAnimation;

@@ -23,8 +23,8 @@ namespace Ralvero.Common.Asset
 
         private Sound GetRandomSound()
         {
-            // Throws when Sounds is empty, because Next(0) returns 0 and index 0 is out of range.
-            return Sounds[SessionContext.RandomObject.Next(Sounds.Count)];
+            // An empty bank has no sound to pick and gives null.
+            return Sounds.Count > 0 ? Sounds[SessionContext.RandomObject.Next(Sounds.Count)] : null;
         }
 
         public bool QueSound(string name)
@@ -47,10 +47,8 @@ namespace Ralvero.Common.Asset
 
         public bool QueRandomSound()
         {
-            if (Sounds != null)
+            if (Sounds != null && Sounds.Count > 0)
             {
-                // Only a null list is rejected here; an empty list still reaches GetRandomSound
-                // and throws.
                 queuedSound = GetRandomSound();
                 return true;
             }
@@ -95,22 +93,21 @@ namespace Ralvero.Common.Asset
         }
 
         /// <summary>
-        /// The copy shares the queued Sound instance with this bank, while every entry in Sounds is
-        /// a fresh clone, so the copy's queued sound is not one of its own entries. Paths is not
-        /// copied.
+        /// Every entry in Sounds is a fresh clone, and the copy's queued sound is its own clone of
+        /// the queued entry. Paths is not copied.
         /// </summary>
         public virtual object Clone()
         {
             var busket = new SoundBank();
 
             busket.Name = this.Name;
-            busket.queuedSound = this.queuedSound;
             busket.Sounds = new List<Sound>();
 
             foreach (var sound in Sounds)
             {
                 busket.Sounds.Add(sound.Clone() as Sound);
             }
+            busket.queuedSound = this.queuedSound == null ? null : busket.Sounds[Sounds.IndexOf(this.queuedSound)];
             return busket;
         }
 

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
@@ -269,10 +270,15 @@ namespace Ralvero.Common.Asset
     {
       get
       {
-        // The rectangle starts at the position minus the origin, with the size of the source
-        // rectangle, or of the whole texture when there is none.
+        // The rectangle holds the corners of the source rectangle, or of the whole texture when
+        // there is none, moved by Transform, so origin, rotation and scale all count.
         Rectangle source = TextureSourceRect ?? Texture.Bounds;
-        return new Rectangle((int)Position.X - (int)origin.X, (int)Position.Y - (int)origin.Y, source.Width, source.Height);
+        Vector2[] corners = { Vector2.Zero, new Vector2(source.Width, 0), new Vector2(0, source.Height), new Vector2(source.Width, source.Height) };
+        Matrix transform = Transform;
+        Vector2.Transform(corners, ref transform, corners);
+        Vector2 min = Vector2.Min(Vector2.Min(corners[0], corners[1]), Vector2.Min(corners[2], corners[3]));
+        Vector2 max = Vector2.Max(Vector2.Max(corners[0], corners[1]), Vector2.Max(corners[2], corners[3]));
+        return new Rectangle((int)Math.Round(min.X), (int)Math.Round(min.Y), (int)Math.Round(max.X - min.X), (int)Math.Round(max.Y - min.Y));
       }
     }
 
@@ -281,11 +287,10 @@ namespace Ralvero.Common.Asset
     /// </summary>
     public Sprite()
     {
-      // The constructor sets up identity-like matrices; scale itself stays 0 until Scale is set,
-      // while scaleMatrix is 1.
+      // The constructor sets up identity-like matrices, with a scale of 1.
       TextureOrigin = Vector2.Zero;
       rotationMatrix = Matrix.CreateRotationZ(0);
-      scaleMatrix = Matrix.CreateScale(1);
+      Scale = 1;
       positionMatrix = Matrix.CreateTranslation(0, 0, 0);
     }
 
@@ -433,9 +438,9 @@ namespace Ralvero.Common.Asset
           // of image 2 can be skipped.
           Vector2 pos2 = Vector2.Transform(pos1, transform);
 
-          // The cast to int truncates toward zero, so values between -1 and 0 land on index 0.
-          int x2 = (int)pos2.X;
-          int y2 = (int)pos2.Y;
+          // Rounding down keeps values between -1 and 0 off index 0.
+          int x2 = (int)Math.Floor(pos2.X);
+          int y2 = (int)Math.Floor(pos2.Y);
           if (x2 >= 0 && x2 < width2 && y2 >= 0 && y2 < height2)
           {
             // A pixel counts only when its alpha is strictly greater than the threshold, so a

@@ -24,9 +24,8 @@ namespace Ralvero.Common.Asset
     /// <returns>A reference to an object of type Sprite.</returns>
     public Sprite this[String sprite]
     {
-      // Looks up by the name of the contained sprite. A missing name makes FirstOrDefault return
-      // null, so .AssetContainer then throws.
-      get { return sprites.DefaultIfEmpty().FirstOrDefault(s => s.AssetContainer.Name == sprite).AssetContainer; }
+      // Looks up by the name of the contained sprite; a missing name gives null.
+      get { return sprites.FirstOrDefault(s => s.AssetContainer?.Name == sprite)?.AssetContainer; }
     }
   }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using SoundEffectInstance = Microsoft.Xna.Framework.Audio.SoundEffectInstance;
 using Ralvero.Common.Asset;
 using Xunit;
@@ -47,7 +48,15 @@ namespace Ralvero.Common.Tests
 			var clone = (Sprite)sprite.Clone();
 			clone.Position = new Vector2(30, 30);
 			Assert.Equal(new Vector2(10, 10), sprite.Position);
-			Assert.Equal(new Rectangle(30, 30, 4, 8), clone.Bounds);
+			Assert.Equal(new Rectangle(30, 30, 8, 16), clone.Bounds);
+
+			var plain = new PlainSprite(Load<Texture2D>("Textures/square")) { Color = Color.White };
+			Assert.Equal(Color.White, game.Render(plain.Draw)[3 * 64 + 3]);
+		}
+
+		class PlainSprite : Sprite
+		{
+			public PlainSprite(Texture2D texture) => Texture = texture;
 		}
 
 		[Fact]
@@ -152,6 +161,7 @@ namespace Ralvero.Common.Tests
 			var set = LoadSet("Sets/burst", "Hit");
 			var clone = (AnimationSet)set.Clone();
 			Assert.False(set.Active);
+			Assert.False(new AnimationSet().Active);
 
 			set.QueueAnimation("Hit");
 			Assert.True(set.Active);
@@ -226,6 +236,10 @@ namespace Ralvero.Common.Tests
 			var clone = (SoundBank)bank.Clone();
 			Assert.NotSame(bank.Sounds[0], clone.Sounds[0]);
 			Assert.False(clone.Sounds[0].IsPlaying);
+
+			var empty = new SoundBank();
+			Assert.False(empty.QueRandomSound());
+			empty.PlayRandom();
 		}
 
 		[Fact]
