@@ -21,9 +21,8 @@ namespace Ralvero.Common
         
         public CommonObject(string name)
         {
-            // Only the name is set here, so Guid is left as Guid.Empty unless a caller assigns
-            // one.
             this.Name = name;
+            this.Guid = Guid.NewGuid();
         }
         #endregion Constructors
     }

@@ -78,7 +78,7 @@ namespace Ralvero.Common {
             // At least one action is required, but any combination of the three is allowed; the
             // unused ones stay null.
             if (keyPressed == null && keyHeld == null && keyReleased == null) {
-                throw new ArgumentNullException("Cannot bind to a key unless at least one of key pressed, key held or key released is a valid delegate.");
+                throw new ArgumentNullException("keyPressed", "Cannot bind to a key unless at least one of key pressed, key held or key released is a valid delegate.");
             }
 
             this.Key = key;

@@ -38,9 +38,8 @@ namespace Ralvero.Common
             {
                 base.Update(context);
 
-                // TimeSpan.Milliseconds is the millisecond component of the elapsed time, not the
-                // total, so frames of one second or longer count short.
-                this.MillisecondsBeforeActivation -= context.GameTime.ElapsedGameTime.Milliseconds;
+                // The whole elapsed time counts, however long the frame.
+                this.MillisecondsBeforeActivation -= (int)context.GameTime.ElapsedGameTime.TotalMilliseconds;
 
                 if (this.MillisecondsBeforeActivation <= 0)
                 {
@@ -168,7 +167,7 @@ namespace Ralvero.Common
             {
                 base.Update(context);
 
-                this.MillisecondsBeforeActivation -= context.GameTime.ElapsedGameTime.Milliseconds;
+                this.MillisecondsBeforeActivation -= (int)context.GameTime.ElapsedGameTime.TotalMilliseconds;
 
                 if (this.MillisecondsBeforeActivation <= 0)
                 {

@@ -182,5 +182,14 @@ namespace Ralvero.Common {
             // whole process.
             MasterLevelMusic = 1.0f;
         }
+
+        protected override void Dispose(bool disposing) {
+            // The SpriteBatch and the ContentManager made here are released with the session.
+            if (disposing) {
+                this.SpriteBatch?.Dispose();
+                this.content?.Dispose();
+            }
+            base.Dispose(disposing);
+        }
     }
 }

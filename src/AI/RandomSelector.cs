@@ -9,9 +9,12 @@ namespace Ralvero.Common.AI
         {
             if (this.Status == NodeState.Running)
             {
-                // The running child is resumed, then a random child also runs in the same tick.
-                // First throws when no child is running.
-                this.ChildNodes.First(node => node.Status == NodeState.Running).Execute(context);
+                // The running child is resumed in place of a random one. First throws when no child
+                // is running.
+                var running = this.ChildNodes.First(node => node.Status == NodeState.Running);
+                running.Execute(context);
+                this.Status = running.Status;
+                return;
             }
 
             // Throws when there are no children, because the index 0 is then out of range.

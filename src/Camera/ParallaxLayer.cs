@@ -128,9 +128,10 @@ namespace Ralvero.Common.Camera {
 
         public void Update(UpdateContext context) {
             if (this.Enabled) {
-                // Unlike Draw, this loop runs over the live list with no Enabled filter. Every
-                // item updates, and adding or removing items during Update throws.
-                this.items.ForEach(item => item.Update(context));
+                // As in Draw, ToList copies the enabled items first, so an item can change the
+                // layer's list during Update without breaking the loop.
+                this.items.Where(item => item.Enabled).ToList()
+                    .ForEach(item => item.Update(context));
             }
         }
     }

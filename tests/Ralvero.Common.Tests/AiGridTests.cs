@@ -101,11 +101,13 @@ namespace Ralvero.Common.Tests
 		[Fact]
 		public void RandomSelectorRunsARandomChildAndResumesARunningOne()
 		{
-			var random = Selector<RandomSelector>(Child("a", NodeState.Running), Child("b", NodeState.Running));
+			var random = Selector<RandomSelector>(Child("a", NodeState.Running, NodeState.Success), Child("b", NodeState.Running, NodeState.Success));
 			random.Execute(game.Update);
 			Assert.Equal(NodeState.Running, random.Status);
 			random.Execute(game.Update);
-			Assert.Equal(3, log.Count);
+			Assert.Equal(2, log.Count);
+			Assert.Equal(log[0], log[1]);
+			Assert.Equal(NodeState.Success, random.Status);
 
 			for (int i = 0; i < 30; i++) random.Execute(game.Update);
 			Assert.Contains("a", log);

@@ -87,6 +87,31 @@ namespace Ralvero.Common.Tests
 			layer.Update(game.Update);
 			Assert.Equal(new Vector2(31, 10), shown.Position);
 			Assert.Equal(new[] { shown }, layer.GetEnabledItems());
+
+			var spawner = new Spawner { Enabled = true };
+			var idle = new Spawner();
+			layer.Add(spawner);
+			layer.Add(idle);
+			layer.Update(game.Update);
+			Assert.Equal((1, 0), (spawner.Updates, idle.Updates));
+		}
+
+		/// <summary>
+		/// Adds a new item to its layer each time it is updated.
+		/// </summary>
+		class Spawner : IParallaxable
+		{
+			public int Updates;
+			public bool Enabled { get; set; }
+			public bool Visible => false;
+			public ParallaxLayer ParallaxLayer { get; set; }
+			public void Draw(DrawContext context) { }
+
+			public void Update(UpdateContext context)
+			{
+				Updates++;
+				ParallaxLayer.Add(new Spawner());
+			}
 		}
 
 		class TestScene : Scene

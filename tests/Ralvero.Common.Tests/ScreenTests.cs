@@ -242,6 +242,8 @@ namespace Ralvero.Common.Tests
 
 			Assert.Equal(new[] { "held", "pressed", "held", "released" }, fired);
 			Assert.Throws<ArgumentNullException>(() => new KeyBinding(Keys.Space, null, null, null));
+			Assert.NotEqual(Guid.Empty, binding.Guid);
+			Assert.NotEqual(binding.Guid, new KeyBinding(Keys.Space, null, null, () => { }).Guid);
 		}
 	}
 }
