@@ -502,6 +502,7 @@ namespace Ralvero.Common.UI
         public void ClearRows()
         {
             Rows.Clear();
+            scrollIndex = 0;
         }
 
         /// <summary>

@@ -39,7 +39,8 @@ namespace Ralvero.Common.UI
 		{
 			StringBuilder wrapped = new StringBuilder();
 
-			int lastWhitespaceIndex = 0;
+			// -1 while the current line has no whitespace to break at.
+			int lastWhitespaceIndex = -1;
 
 			float lineSize = 0f;
 			float wordSize = 0f;
@@ -58,6 +59,7 @@ namespace Ralvero.Common.UI
 				{
 					wordSize = 0f;
 					lineSize = 0f;
+					lastWhitespaceIndex = -1;
 				}
 				else if (lineSize > width) //if out of the allowed width...
 				{
@@ -67,17 +69,20 @@ namespace Ralvero.Common.UI
 						wrapped.Append(Environment.NewLine);
 						lineSize = 0f;
 						wordSize = 0f;
+						lastWhitespaceIndex = -1;
 						continue;	 //If not, we'll put this new line before the word thats currently being typed
 					}
-					else //...but its because of a big word we insert a new line and remove the word from the end
+					else if (lastWhitespaceIndex >= 0) //...but its because of a big word we insert a new line and remove the word from the end
 					{
 						// The last whitespace becomes a line break, so in "ab cd", overflowing at
 						// 'd' gives "ab" and "cd". The current word's width moves to the new line.
+						// A word that starts its line has nowhere to move and stays whole.
 						wrapped.Insert(lastWhitespaceIndex, Environment.NewLine);
 						wrapped.Remove(lastWhitespaceIndex + Environment.NewLine.Length, 1);
 
 						lineSize = wordSize;
 						wordSize = 0f;
+						lastWhitespaceIndex = -1;
 					}
 				}
 				else if (Char.IsWhiteSpace(c))

@@ -122,6 +122,10 @@ namespace Ralvero.Common.Tests
 			Assert.Equal("abc\ndefgh\nij", label.Text);
 			label.Text = "ab cd";
 			Assert.Equal("ab cd", label.Text);
+			label.Text = "abcdefg hi";
+			Assert.Equal("abcdefg\nhi", label.Text);
+			label.Text = "ab cdefghi j";
+			Assert.Equal("ab\ncdefghi\nj", label.Text);
 
 			label.SetText(new System.Text.StringBuilder("a\nbcd"));
 			Assert.Equal("a\nbcd", label.Text);
@@ -185,6 +189,12 @@ namespace Ralvero.Common.Tests
 			Click(new Point(5, 25));
 			Click(new Point(5, 45));
 			Assert.Equal(new[] { "click row 2", "click row 3" }, clicks.FindAll(c => c.StartsWith("click")).GetRange(2, 2));
+
+			list.ClearRows();
+			list.AddRow(new Label { Font = game.Font(), Text = "rows" });
+			list.AddRow(Button("row 5", Vector2.Zero));
+			list.Update(game.Update);
+			Assert.Equal(Color.White, game.Render(list.Draw)[21 * 64 + 1]);
 		}
 
 		[Fact]
