@@ -98,17 +98,17 @@ namespace Ralvero.Common.Asset
         /// </summary>
         public virtual object Clone()
         {
-            var busket = new SoundBank();
+            var bank = new SoundBank();
 
-            busket.Name = this.Name;
-            busket.Sounds = new List<Sound>();
+            bank.Name = this.Name;
+            bank.Sounds = new List<Sound>();
 
             foreach (var sound in Sounds)
             {
-                busket.Sounds.Add(sound.Clone() as Sound);
+                bank.Sounds.Add(sound.Clone() as Sound);
             }
-            busket.queuedSound = this.queuedSound == null ? null : busket.Sounds[Sounds.IndexOf(this.queuedSound)];
-            return busket;
+            bank.queuedSound = this.queuedSound == null ? null : bank.Sounds[Sounds.IndexOf(this.queuedSound)];
+            return bank;
         }
 
     }
@@ -118,24 +118,23 @@ namespace Ralvero.Common.Asset
 
         protected override SoundBank Read(ContentReader input, SoundBank existingInstance)
         {
-            var busket = existingInstance;
+            var bank = existingInstance;
 
-            if (busket == null)
+            if (bank == null)
             {
-                busket = new SoundBank();
+                bank = new SoundBank();
             }
-            busket.Name = input.ReadString();
-            busket.Paths = input.ReadRawObject<List<string>>();
+            bank.Name = input.ReadString();
+            bank.Paths = input.ReadRawObject<List<string>>();
 
-            foreach (var path in busket.Paths)
+            foreach (var path in bank.Paths)
             {
                 // Each path is cloned after loading because ContentManager caches loads, so banks
                 // that share a path would otherwise share one Sound.
-                var sound = (input.ContentManager.Load<Sound>(path)).Clone() as Sound;
-                busket.Sounds.Add(sound);
+                bank.Sounds.Add(input.ContentManager.Load<Sound>(path).Clone() as Sound);
             }
 
-            return busket;
+            return bank;
         }
 
     }
