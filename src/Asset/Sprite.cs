@@ -159,7 +159,7 @@ namespace Ralvero.Common.Asset
         // getter returns null.
         if (value.HasValue)
         {
-          textureSourceRectangle = new Rectangle(value.Value.X, value.Value.Y, value.Value.Width, value.Value.Height);
+          textureSourceRectangle = value;
         }
       }
     }
@@ -344,7 +344,7 @@ namespace Ralvero.Common.Asset
     {
       // Passes the full texture bounds, which always has a value, so the overload below never
       // calls back into this one.
-      return TextureTo2DArray(texture, new Rectangle?(texture.Bounds));
+      return TextureTo2DArray(texture, texture.Bounds);
     }
 
     /// <summary>
@@ -355,7 +355,7 @@ namespace Ralvero.Common.Asset
     /// <returns>A 2d array of colors.</returns>
     public static Color[,] TextureTo2DArray(Texture2D texture, Rectangle? textureSourceRectangle)
     {
-      if (textureSourceRectangle.HasValue == true)
+      if (textureSourceRectangle.HasValue)
       {
         Color[] colors1D = new Color[textureSourceRectangle.Value.Width * textureSourceRectangle.Value.Height];
         // GetData fills the array row by row, so pixel (x, y) is at index x + y·width. A rectangle
@@ -385,8 +385,8 @@ namespace Ralvero.Common.Asset
       ISprite sprite1Pixel;
       ISprite sprite2Pixel;
 
-      byte alphaTreshold1;
-      byte alphaTreshold2;
+      byte alphaThreshold1;
+      byte alphaThreshold2;
 
       // The sprite with fewer pixels goes first so the scan visits fewer pixels, and the alpha
       // thresholds are swapped along with the sprites.
@@ -394,18 +394,18 @@ namespace Ralvero.Common.Asset
       {
         sprite1Pixel = sprite1;
         sprite2Pixel = sprite2;
-        alphaTreshold1 = alpha1;
-        alphaTreshold2 = alpha2;
+        alphaThreshold1 = alpha1;
+        alphaThreshold2 = alpha2;
       }
       else
       {
         sprite1Pixel = sprite2;
         sprite2Pixel = sprite1;
-        alphaTreshold1 = alpha2;
-        alphaTreshold2 = alpha1;
+        alphaThreshold1 = alpha2;
+        alphaThreshold2 = alpha1;
       }
 
-      return TexturesCollide(sprite1Pixel.ImageArray, sprite1Pixel.Transform, sprite2Pixel.ImageArray, sprite2Pixel.Transform, alphaTreshold1, alphaTreshold2, out position);
+      return TexturesCollide(sprite1Pixel.ImageArray, sprite1Pixel.Transform, sprite2Pixel.ImageArray, sprite2Pixel.Transform, alphaThreshold1, alphaThreshold2, out position);
     }
 
     /// <summary>
@@ -416,9 +416,9 @@ namespace Ralvero.Common.Asset
     /// <param name="image2">The second image to compare.</param>
     /// <param name="matrix2">The transformation matrix of the second image.</param>
     /// <param name="alphaThreshold1">The alpha channel precision of the first image. Use this to change the precision of the per-pixel collision.</param>
-    /// <param name="alphaTreshold2">The alpha channel precision of the second image. Use this to change the precision of the per-pixel collision.</param>
+    /// <param name="alphaThreshold2">The alpha channel precision of the second image. Use this to change the precision of the per-pixel collision.</param>
     /// <returns>A bool indicating whether the two images collide or not.</returns>
-    private static bool TexturesCollide(Color[,] image1, Matrix matrix1, Color[,] image2, Matrix matrix2, byte alphaThreshold1, byte alphaTreshold2, out Vector2 position)
+    private static bool TexturesCollide(Color[,] image1, Matrix matrix1, Color[,] image2, Matrix matrix2, byte alphaThreshold1, byte alphaThreshold2, out Vector2 position)
     {
       // This maps pixel coordinates of image 1 into the pixel space of image 2 through world
       // space.
@@ -445,7 +445,7 @@ namespace Ralvero.Common.Asset
           {
             // A pixel counts only when its alpha is strictly greater than the threshold, so a
             // threshold of 255 never matches.
-            if (image1[x1, y1].A > alphaThreshold1 && image2[x2, y2].A > alphaTreshold2)
+            if (image1[x1, y1].A > alphaThreshold1 && image2[x2, y2].A > alphaThreshold2)
             {
               // The reported hit is the world-space position of the first overlapping pixel found
               // in scan order.
