@@ -1,4 +1,5 @@
 using System;
+using Microsoft.Xna.Framework.Content;
 
 namespace Ralvero.Common.Asset
 {
@@ -16,7 +17,7 @@ namespace Ralvero.Common.Asset
 		/// <summary>
 		/// The contained asset.
 		/// </summary>
-		[Microsoft.Xna.Framework.Content.ContentSerializerIgnore()]
+		[ContentSerializerIgnore]
 		public T AssetContainer { get; set; }
 
 		/// <summary>
@@ -34,11 +35,10 @@ namespace Ralvero.Common.Asset
 			Asset<T> item = new Asset<T>();
 			item.Name = this.Name;
 			item.Path = this.Path;
-			// The cast to object allows a null check whatever T is; a non-null container that does
-			// not implement IDeepCloneable fails at the Clone call.
-			if ((object)this.AssetContainer != null)
+			// A non-null container that does not implement IDeepCloneable fails at the Clone call.
+			if (this.AssetContainer != null)
 			{
-				item.AssetContainer = (T)((object)this.AssetContainer as IDeepCloneable).Clone();
+				item.AssetContainer = (T)(this.AssetContainer as IDeepCloneable).Clone();
 			}
 			return item;
 		}
