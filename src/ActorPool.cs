@@ -26,31 +26,25 @@ namespace Ralvero.Common
         /// </summary>
         public T GetFirstAvailableActor<T>() where T : IPoolableActor, IContextDrawable, IContextUpdatable
         {
-            T availableActor = Pool.DefaultIfEmpty(null)
-                                    .OfType<T>()
-                                    .FirstOrDefault(item => !item.Enabled);
-
-            return availableActor;
+            return Pool.DefaultIfEmpty(null)
+                .OfType<T>()
+                .FirstOrDefault(item => !item.Enabled);
         }
 
         public T GetFirstAvailableActor<T>(string key) where T : IPoolableActor, IContextDrawable, IContextUpdatable
         {
             // Matches on Name as well, so clones share the same key as the actor they were cloned
             // from.
-            T availableActor = Pool.DefaultIfEmpty(null)
-                                    .OfType<T>()
-                                    .FirstOrDefault(item => !item.Enabled && item.Name == key);
-
-            return availableActor;
+            return Pool.DefaultIfEmpty(null)
+                .OfType<T>()
+                .FirstOrDefault(item => !item.Enabled && item.Name == key);
         }
 
         public List<T> GetEnabledActors<T>() where T : IPoolableActor, IContextDrawable, IContextUpdatable
         {
-            List<T> enabledActors = this.Pool.OfType<T>()
-                                                .Where(item => item.Enabled)
-                                                .ToList();
-
-            return enabledActors;
+            return this.Pool.OfType<T>()
+                .Where(item => item.Enabled)
+                .ToList();
         }
 
         /// <summary>
@@ -149,10 +143,9 @@ namespace Ralvero.Common
 
         private static void CheckForCollisions<T, U>(T actorA, U actorB, CollisionAccuracy accuracy) where T : ICollisionActor where U : ICollisionActor
         {
-            Vector2 collisionPosition = new Vector2();
             // Both actors receive the same collision point, each with the other actor as the
             // target.
-            if (actorA.CollidesWith(actorB, accuracy, out collisionPosition))
+            if (actorA.CollidesWith(actorB, accuracy, out Vector2 collisionPosition))
             {
                 actorA.CollisionOccured(collisionPosition, actorB);
                 actorB.CollisionOccured(collisionPosition, actorA);

@@ -47,7 +47,7 @@ namespace Ralvero.Common
         #region Methods
         public virtual object Clone()
         {
-            var clusterFragment = new ClusterFragment
+            return new ClusterFragment
             {
                AnimationName    = this.AnimationName,
                SoundName        = this.SoundName,
@@ -56,8 +56,6 @@ namespace Ralvero.Common
                MinStartTime     = this.MinStartTime,
                MaxStartTime     = this.MaxStartTime
             };
-
-            return clusterFragment;
         }
         #endregion Methods
     }

@@ -6,7 +6,7 @@ using Microsoft.Xna.Framework.Graphics;
 
 namespace Ralvero.Common
 {
-    public class ControllableActor<T> : MovingActor<T>, IDeepCloneable, ICollisionActor, Camera.IParallaxable, Ralvero.Common.IContextDrawable, Ralvero.Common.IContextUpdatable, IKeyBindable
+    public class ControllableActor<T> : MovingActor<T>, IDeepCloneable, ICollisionActor, Camera.IParallaxable, IContextDrawable, IContextUpdatable, IKeyBindable
         where T : ISprite
     {
         #region Members

@@ -47,7 +47,7 @@ namespace Ralvero.Common {
                 } catch (ArgumentOutOfRangeException e) {
                     // A Current read before MoveNext or after the end throws
                     // InvalidOperationException, as the IEnumerator contract expects.
-                    throw new System.InvalidOperationException(
+                    throw new InvalidOperationException(
                         "Error: Index was out of range",
                         e
                     );

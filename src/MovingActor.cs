@@ -6,7 +6,7 @@ using Microsoft.Xna.Framework.Graphics;
 
 namespace Ralvero.Common
 {
-    public abstract class MovingActor<T> : Actor<T>, IDeepCloneable, ICollisionActor, Camera.IParallaxable, Ralvero.Common.IContextDrawable, Ralvero.Common.IContextUpdatable
+    public abstract class MovingActor<T> : Actor<T>, IDeepCloneable, ICollisionActor, Camera.IParallaxable, IContextDrawable, IContextUpdatable
         where T : ISprite
     {
         #region Members

@@ -4,7 +4,7 @@ using Microsoft.Xna.Framework.Content;
 
 namespace Ralvero.Common
 {
-    public class ReusableAnimatedMovingActor : MovingActor<AnimationSet>,IDeepCloneable, Camera.IParallaxable, IPoolableActor, ICollisionActor, IContextDrawable, IContextUpdatable
+    public class ReusableAnimatedMovingActor : MovingActor<AnimationSet>, IDeepCloneable, Camera.IParallaxable, IPoolableActor, ICollisionActor, IContextDrawable, IContextUpdatable
     {
         #region Members
         private bool soundHasPlayed;
@@ -100,7 +100,7 @@ namespace Ralvero.Common
 
         public virtual object Clone()
         {
-            var actor = new ReusableAnimatedMovingActor()
+            return new ReusableAnimatedMovingActor()
             {
                 Name = this.Name,
                 Enabled = this.Enabled,
@@ -124,8 +124,6 @@ namespace Ralvero.Common
 
                 soundHasPlayed = this.soundHasPlayed,
             };
-
-            return actor;
         }
         #endregion Methods
     }
@@ -225,7 +223,7 @@ namespace Ralvero.Common
         /// </summary>
         public virtual object Clone()
         {
-            var actor = new ReusableAnimatedActor()
+            return new ReusableAnimatedActor()
             {
                 Name = this.Name,
                 Enabled = this.Enabled,
@@ -240,8 +238,6 @@ namespace Ralvero.Common
 
                 soundHasPlayed = this.soundHasPlayed,
             };
-
-            return actor;
         }
         #endregion Methods
     }

@@ -18,8 +18,6 @@ namespace Ralvero.Common.UI
         {
             set
             {
-                var type = value;
-
                 // Enabled and Visible are cleared while the pointer changes and then restored, so
                 // callers see the same values as before.
                 bool enabled = this.Enabled;
@@ -30,9 +28,9 @@ namespace Ralvero.Common.UI
 
                 // The dictionary indexer throws KeyNotFoundException for a type with no entry; a
                 // null entry leaves the previous pointer selected.
-                if (Pointers != null && Pointers[type] != null)
+                if (Pointers != null && Pointers[value] != null)
                 {
-                    selectedPointer = type;
+                    selectedPointer = value;
                 }
 
                 Enabled = enabled;

@@ -54,7 +54,7 @@ namespace Ralvero.Common.UI {
             this.VisibleControls.ForEach(control => control.Draw(context));
         }
 
-        public virtual void HandleInput(Ralvero.Common.Screen.InputState input) {
+        public virtual void HandleInput(InputState input) {
             // Tap
             // Should only be used if you're on a physical device
             foreach (GestureSample gesture in input.Gestures) {

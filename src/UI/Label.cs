@@ -36,9 +36,7 @@ namespace Ralvero.Common.UI {
             get {
                 // Measured again on every access. A null Font or Text throws.
                 Vector2 textSize = Font.MeasureString(Text);
-                Rectangle result = new Rectangle((int)Position.X, (int)Position.Y, (int)textSize.X, (int)textSize.Y);
-
-                return result;
+                return new Rectangle((int)Position.X, (int)Position.Y, (int)textSize.X, (int)textSize.Y);
             }
         }
 

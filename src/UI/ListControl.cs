@@ -37,8 +37,8 @@ namespace Ralvero.Common.UI
         protected bool isPressed;
         protected bool isHoveredOver;
 
-        public event EventHandler<System.EventArgs> OnClick;
-        public event EventHandler<System.EventArgs> OnClicked;
+        public event EventHandler<EventArgs> OnClick;
+        public event EventHandler<EventArgs> OnClicked;
 
         protected ClickableControl()
         { }
@@ -200,8 +200,8 @@ namespace Ralvero.Common.UI
 
             if (ShowScrollButtons)
             {
-                ButtonScrollUp.OnClicked += new EventHandler<System.EventArgs>(ScrollUp_OnClicked);
-                ButtonScrollDown.OnClicked += new EventHandler<System.EventArgs>(ScrollDown_OnClicked);
+                ButtonScrollUp.OnClicked += new EventHandler<EventArgs>(ScrollUp_OnClicked);
+                ButtonScrollDown.OnClicked += new EventHandler<EventArgs>(ScrollDown_OnClicked);
                 // The scroll buttons sit just right of the list, one at its top edge and one at
                 // its bottom edge; Update places them again each frame.
                 ButtonScrollUp.Position = new Vector2(Position.X + Width, Position.Y);
@@ -216,7 +216,7 @@ namespace Ralvero.Common.UI
             }
         }
 
-        void ScrollUp_OnClicked(object sender, System.EventArgs e)
+        void ScrollUp_OnClicked(object sender, EventArgs e)
         {
             if (scrollIndex > 0)
             {
@@ -224,7 +224,7 @@ namespace Ralvero.Common.UI
             }
         }
 
-        void ScrollDown_OnClicked(object sender, System.EventArgs e)
+        void ScrollDown_OnClicked(object sender, EventArgs e)
         {
             // Stops scrolling once the last row is on screen. With 10 rows and 4 visible,
             // scrollIndex goes up to 6.
