@@ -170,9 +170,9 @@ namespace Ralvero.Common
                             // Each radius is half the shorter side, so a 40x20 box acts as a
                             // circle of radius 10 centred on the box.
                             var minRadius = Math.Min(BoundingBox.Width / 2, BoundingBox.Height / 2);
-                            var minTargetBoundingSphere = Math.Min(target.BoundingBox.Width / 2, target.BoundingBox.Height / 2);
+                            var minTargetRadius = Math.Min(target.BoundingBox.Width / 2, target.BoundingBox.Height / 2);
 
-                            if (distanceSquared <= (minRadius + minTargetBoundingSphere) * (minRadius + minTargetBoundingSphere))
+                            if (distanceSquared <= (minRadius + minTargetRadius) * (minRadius + minTargetRadius))
                             {
                                 var intersection = Rectangle.Intersect(this.BoundingBox, target.BoundingBox);
                                 position = new Vector2(intersection.X + (intersection.Width / 2), intersection.Y + (intersection.Height / 2));

@@ -56,13 +56,13 @@ namespace Ralvero.Common.Asset
 		/// The position of the drawn animation frame.
 		/// </summary>
 		[ContentSerializerIgnore]
-		public Vector2 Position { get { return spriteDrawQueue.DefaultIfEmpty(DefaultAnimation).FirstOrDefault().CurrentSpriteFrame.Position; } set { Animation defaultsprite = spriteDrawQueue.DefaultIfEmpty(DefaultAnimation).FirstOrDefault(); if (defaultsprite != null) { defaultsprite.CurrentSpriteFrame.Position = value; } } }
+		public Vector2 Position { get { return spriteDrawQueue.DefaultIfEmpty(DefaultAnimation).FirstOrDefault().CurrentSpriteFrame.Position; } set { Animation animation = spriteDrawQueue.DefaultIfEmpty(DefaultAnimation).FirstOrDefault(); if (animation != null) { animation.CurrentSpriteFrame.Position = value; } } }
 
 		/// <summary>
 		/// The rotation of the drawn animation frame.
 		/// </summary>
 		[ContentSerializerIgnore]
-		public float Rotation { get { return spriteDrawQueue.DefaultIfEmpty(DefaultAnimation).FirstOrDefault().CurrentSpriteFrame.Rotation; } set { Animation defaultsprite = spriteDrawQueue.DefaultIfEmpty(DefaultAnimation).FirstOrDefault(); if (defaultsprite != null) { defaultsprite.CurrentSpriteFrame.Rotation = value; } } }
+		public float Rotation { get { return spriteDrawQueue.DefaultIfEmpty(DefaultAnimation).FirstOrDefault().CurrentSpriteFrame.Rotation; } set { Animation animation = spriteDrawQueue.DefaultIfEmpty(DefaultAnimation).FirstOrDefault(); if (animation != null) { animation.CurrentSpriteFrame.Rotation = value; } } }
 
 		/// <summary>
 		/// The bool determination of the drawn animation frame being active.
@@ -101,8 +101,8 @@ namespace Ralvero.Common.Asset
 			// animation, so switching animations does not make the sprite jump.
 			if (clear && spriteDrawQueue.Count > 0)
 			{
-				Vector2 previousposition = spriteDrawQueue[0].CurrentSpriteFrame.Position;
-				Single previousrotation = spriteDrawQueue[0].CurrentSpriteFrame.Rotation;
+				Vector2 previousPosition = spriteDrawQueue[0].CurrentSpriteFrame.Position;
+				Single previousRotation = spriteDrawQueue[0].CurrentSpriteFrame.Rotation;
 				foreach (Animation item in spriteDrawQueue)
 				{
 					// Each dropped animation is reset before removal, so queuing it again later
@@ -113,8 +113,8 @@ namespace Ralvero.Common.Asset
 				// First throws when no pool entry has this key; GetAnimationByName returns null
 				// instead.
 				spriteDrawQueue.Add(AnimatedSpritePool.First(sprite => sprite.Name == key));
-				spriteDrawQueue[0].CurrentSpriteFrame.Position = previousposition;
-				spriteDrawQueue[0].CurrentSpriteFrame.Rotation = previousrotation;
+				spriteDrawQueue[0].CurrentSpriteFrame.Position = previousPosition;
+				spriteDrawQueue[0].CurrentSpriteFrame.Rotation = previousRotation;
 			}
 			else
 			{
