@@ -116,14 +116,14 @@ namespace Ralvero.Common
             {
                 while (desiredAngle - currentAngle > MathHelper.Pi)
                 {
-                    desiredAngle -= (MathHelper.Pi * 2F);
+                    desiredAngle -= MathHelper.TwoPi;
                 }
             }
             else
             {
                 while (desiredAngle - currentAngle < -MathHelper.Pi)
                 {
-                    desiredAngle += (MathHelper.Pi * 2F);
+                    desiredAngle += MathHelper.TwoPi;
                 }
             }
             #endregion

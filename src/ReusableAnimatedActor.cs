@@ -88,7 +88,7 @@ namespace Ralvero.Common
             Angle = 0;
             Enabled = false;
             ParallaxLayer = null;
-            Position = new Vector2(0, 0);
+            Position = Vector2.Zero;
 
             //ReusedableAnimatedActor reset
             this.MillisecondsBeforeActivation = 0;
@@ -210,7 +210,7 @@ namespace Ralvero.Common
             Angle = 0;
             Enabled = false;
             ParallaxLayer = null;
-            Position = new Vector2(0, 0);
+            Position = Vector2.Zero;
 
             //ReusedableAnimatedActor reset
             this.MillisecondsBeforeActivation = 0;

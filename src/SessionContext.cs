@@ -43,7 +43,7 @@ namespace Ralvero.Common {
         public SessionContext(Game game)
             : base(game) {
             // A zero GameTime lets readers get a value before the first Update call.
-            this.GameTime = new GameTime(new TimeSpan(0), new TimeSpan(0));
+            this.GameTime = new GameTime(TimeSpan.Zero, TimeSpan.Zero);
         }
 
         /// <summary>
