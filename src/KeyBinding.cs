@@ -93,21 +93,21 @@ namespace Ralvero.Common {
             // first frame KeyHeld runs before KeyPressed.
             if (context.CurrentKeyboardState.IsKeyDown(Key)) {
                 if (KeyHeld != null) {
-                	KeyHeld();
-        		}
+                    KeyHeld();
+                }
                 // A press is an up-to-down change between the last and current frame, so
                 // KeyPressed fires only once per press.
                 if (context.LastKeyboardState.IsKeyUp(Key)) {
                     if (KeyPressed != null) {
                         KeyPressed();
-    }
-        		}				
+                    }
+                }
             } else if (context.LastKeyboardState.IsKeyDown(Key)) {
                 // This check always passes in the else branch, so a release is simply "down last
                 // frame, up now".
                 if (context.CurrentKeyboardState.IsKeyUp(Key)) {
-                	if(KeyReleased != null) KeyReleased();
-        		}
+                    if (KeyReleased != null) KeyReleased();
+                }
             }
         }
     }

@@ -90,7 +90,7 @@ namespace Ralvero.Common
             ParallaxLayer = null;
             Position = Vector2.Zero;
 
-            //ReusedableAnimatedActor reset
+            // ReusableAnimatedActor reset
             this.MillisecondsBeforeActivation = 0;
             this.Acceleration = Vector2.Zero;
             this.Deceleration = Vector2.Zero;
@@ -212,7 +212,7 @@ namespace Ralvero.Common
             ParallaxLayer = null;
             Position = Vector2.Zero;
 
-            //ReusedableAnimatedActor reset
+            // ReusableAnimatedActor reset
             this.MillisecondsBeforeActivation = 0;
             this.soundHasPlayed = false;
         }

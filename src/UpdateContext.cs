@@ -92,12 +92,12 @@ namespace Ralvero.Common {
         /// active.
         /// </summary>
         internal bool OtherScreenHasFocus {
-			get; set;
-		}
+            get; set;
+        }
 
-		internal bool CoveredByOtherScreen {
-			get; set;
-		}
+        internal bool CoveredByOtherScreen {
+            get; set;
+        }
 
         /// <summary>
         /// Constructs a new UpdateContext.

@@ -164,7 +164,7 @@ namespace Ralvero.Common.Asset
 				Pan = this.Pan,
 				Pitch = this.Pitch,
 				Volume = this.Volume,
-        Distance = this.Distance,
+				Distance = this.Distance,
 				SoundClip = this.SoundClip
 			};
 		}
